@@ -140,6 +140,7 @@ public class GameLauncher : MonoBehaviour
 		float scale = height / Screen.height;
 
 		m_defaultLoad = GameObject.Find("DefalutLoad");
+		UIEventListener.Get(m_defaultLoad).onClick = new UIEventListener.VoidDelegate(onClickBgForDebug);
 		// Lookups by hierarchy path throw on a missing child, except CNTips, which is optional and
 		// checked for null.
 		UITexture logo = m_defaultLoad.transform.FindChild("logotexture").GetComponent<UITexture>();
@@ -533,7 +534,7 @@ public class GameLauncher : MonoBehaviour
 
 	private void SdkInit()
 	{
-		// Set before initSdk, because SdkInitComplete may move the state on to ECheckVersion
+		// Set before initSdk, because SdkInitComplete may move the state on to EObbFatch
 		// during that call.
 		m_curState = LauncherState.EWaitSdk;
 		PlatformManager.Instance.initPlatform();
@@ -558,7 +559,7 @@ public class GameLauncher : MonoBehaviour
 	{
 		addLoadPercent(0.01f);
 		m_loadLabel.text = ConfigFileParser.Instance.getValue("MESSAGE", "VERSIONUP_MSG_DOWN_VERSION_FILE");
-		m_curState = LauncherState.ECheckVersion;
+		m_curState = LauncherState.EObbFatch;
 	}
 
 	public void ObbFetchInit()

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Ixlevo;
+using IxleVo;
 
 /// <summary>
 /// 与ios原生通信的类，所有接口必须为单例
