@@ -151,6 +151,11 @@ namespace UnityEngine
             values.Remove(key);
         }
 
+        public static void DeleteAll()
+        {
+            values.Clear();
+        }
+
         public static void SetString(string key, string value)
         {
             values[key] = value;
