@@ -28,7 +28,8 @@ public class GameLauncher : MonoBehaviour
 	private UILabel m_alertInfo;
 	private UILabel m_versionLb;
 
-	private float lastCheckTime;
+	// Starts 2 seconds back, so the first ObbCheckComplete is never taken for a repeat.
+	private float lastCheckTime = -2f;
 	private float waitTime;
 
 	private Action m_okFunc;
