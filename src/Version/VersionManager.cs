@@ -209,6 +209,8 @@ namespace IxleVo
         {
             string url = getSetting(AppConfig.CONFIG_OF_DOWNLOAD_BUNDLE_URL);
             Directory.CreateDirectory(FileUtils.getSaveFilePath());
+            // A zip left by an unzip cut short would stop the downloader's final move.
+            File.Delete(getBundleZipPath());
             BundleDownloader.Init(url, FileUtils.getSaveFilePath(), FileUtils.getFileName(url), 0);
             AppsFlyerUtils.log_download_bundle();
             m_state = VersionUpState.DOWN_BUNDLE_UPDATING;
@@ -358,9 +360,19 @@ namespace IxleVo
             {
                 if (job.state == FileDownloadJob.LoadingState.WAITLOAD && loading < MaxLoading)
                 {
-                    // FileDownloadJob.run deletes the old copy, which throws where the folder is missing.
-                    Directory.CreateDirectory(Path.GetDirectoryName(FileUtils.getSaveFilePath() + job.filePath));
-                    job.run(m_loaded.Add);
+                    // FileDownloadJob.run deletes the old copy, which throws where the folder is missing;
+                    // a place that still can't take the file (no access, a folder in its way) can't be saved.
+                    try
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(FileUtils.getSaveFilePath() + job.filePath));
+                        job.run(m_loaded.Add);
+                    }
+                    catch (Exception e)
+                    {
+                        LoggerHelper.Except(e);
+                        m_state = VersionUpState.FAILED_ON_SAVE;
+                        return;
+                    }
                     loading++;
                 }
                 else if (job.state == FileDownloadJob.LoadingState.UNZIP && job.unZipLoop() != FileDownloadJob.LoadingState.UNZIP)

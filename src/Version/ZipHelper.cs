@@ -41,7 +41,7 @@ namespace Version
             {
                 ZipEntry entry = m_zipFile[m_index++];
                 string path = Path.GetFullPath(m_target + entry.Name);
-                if (!path.StartsWith(m_target))
+                if (!path.StartsWith(m_target, StringComparison.Ordinal))
                 {
                     throw new IOException("zip entry outside the target folder: " + entry.Name);
                 }
