@@ -130,11 +130,13 @@ namespace UnityEngine
             }
             m_coroutines.RemoveAll(c => c.m_done);
             update("LateUpdate");
-            foreach (Object obj in m_destroyLater.ToList())
+            // What an OnDestroy destroys goes in the same pass.
+            while (m_destroyLater.Count > 0)
             {
+                Object obj = m_destroyLater[0];
+                m_destroyLater.RemoveAt(0);
                 obj.destroyNow();
             }
-            m_destroyLater.Clear();
             if (Application.m_quit)
             {
                 // Quitting ends the player: every object goes, and the next frame is a fresh start.
