@@ -67,8 +67,8 @@ public class AccountTests : IDisposable
     public void UnansweredRequestGivesErrorZeroAndTheNextGoesToTheNextHost()
     {
         // The account server on a loopback address nothing listens on, whose next HOST entry is the stand-in's.
-        string ini = Application.streamingAssetsPath + "/config.ini";
-        File.WriteAllText(ini, File.ReadAllText(ini).Replace("SERVER=http://127.0.0.1", "SERVER=http://127.0.0.2") + "SPARE=127.0.0.2,127.0.0.1;\n");
+        TestHost.Setting("CONFIG_OF_ACCOUNT_SERVER", "http://127.0.0.2:" + TestHost.Port);
+        File.AppendAllText(Application.streamingAssetsPath + "/config.ini", "SPARE=127.0.0.2,127.0.0.1;\n");
         readSettings();
         Assert.Equal(0, deviceLogin());
         Assert.IsType<string>(deviceLogin());

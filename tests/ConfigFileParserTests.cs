@@ -14,30 +14,23 @@ public class ConfigFileParserTests
         m_cfg = ConfigFileParser.Instance;
     }
 
-    private static string write(string name, string text)
-    {
-        string path = Path.Combine(TestHost.Root, name);
-        File.WriteAllText(path, text);
-        return path;
-    }
-
     [Fact]
     public void ParsesAFileByItsLineRules()
     {
-        m_cfg.parseWithFilePath(write("a.ini", "# note\n\n  [S]  \n# c=no;\n  a = b=c;d ;\n=e;\n[T]\nx=1;\ny=2\nz=3;\n[U]\nu=4;\n"));
+        m_cfg.parseWithFilePath(TestHost.Write(TestHost.Root + "/a.ini", "# note\n\n  [S]  \n# c=no;\n  a = b=c;d ;\n=e;\n[T]\nx=1;\ny=2\nz=3;\n[U]\nu=4;\n"));
         Assert.Equal("b=c;d", m_cfg.getValue("S", "a"));
         Assert.Equal("e", m_cfg.getValue("S", ""));
         Assert.Equal(string.Empty, m_cfg.getValue("S", "# c"));
         Assert.Equal(new[] { "1" }, m_cfg.getAll("T"));
         Assert.Null(m_cfg.getAll("U"));
-        m_cfg.parseWithFilePath(write("b.ini", "k=v;\n[V]\nk=v;\n"));
+        m_cfg.parseWithFilePath(TestHost.Write(TestHost.Root + "/b.ini", "k=v;\n[V]\nk=v;\n"));
         Assert.Null(m_cfg.getAll("V"));
     }
 
     [Fact]
     public void MergesFilesAndEditsSections()
     {
-        m_cfg.parseWithFilePath(write("a.ini", "[S]\na=1;\nb=old {0};\n[H]\nh=x,y;\n"));
+        m_cfg.parseWithFilePath(TestHost.Write(TestHost.Root + "/a.ini", "[S]\na=1;\nb=old {0};\n[H]\nh=x,y;\n"));
         m_cfg.parseWithFileContent("[S]\na=2;\nc=3;\n");
         Assert.Equal("2", m_cfg.getValue("S", "a"));
         m_cfg.replaceStr("S", "{0}", "new");

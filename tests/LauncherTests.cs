@@ -69,8 +69,7 @@ public class LauncherTests
             Assert.True(DebugUtil.isDebug());
             Assert.False(Application.RunFrame());
 
-            string ini = Application.streamingAssetsPath + "/debug_config.ini";
-            File.WriteAllText(ini, File.ReadAllText(ini).Replace("CDN_URL=http://127.0.0.1", "CDN_URL=http://localhost"));
+            TestHost.Setting("CONFIG_OF_DEFAULT_CDN_URL", "http://localhost:" + TestHost.Port, "debug_config.ini");
             root = TestHost.StartLauncher();
             TestHost.RunUntil(() => TestHost.Text(root, "version").EndsWith(" Debug"));
             Assert.Equal("http://localhost:" + TestHost.Port, GameLauncher.getCDNUrl());
@@ -87,8 +86,8 @@ public class LauncherTests
     [Fact]
     public void LanguageOffForcesTheDefaultLanguageAndItsExtensionFile()
     {
-        string ini = Application.streamingAssetsPath + "/config.ini";
-        File.WriteAllText(ini, File.ReadAllText(ini).Replace("LANGUAGE_OFF=0", "LANGUAGE_OFF=1").Replace("DEFAULT_LANGUAGE=0", "DEFAULT_LANGUAGE=1"));
+        TestHost.Setting("CONFIG_OF_MUTIL_LANGUAGE_OFF", "1");
+        TestHost.Setting("CONFIG_OF_DEFAULT_LANGUAGE", "1");
         Assert.Equal(ArabicFixer.Fix("موافق", false, false), exitOkText());
         Assert.Equal(ELanguage.AR, AppConfig.Language);
     }

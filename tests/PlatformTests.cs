@@ -27,8 +27,7 @@ public class PlatformTests
     // Starts the launcher on the channel and runs it up to the SDK init.
     private static GameObject start(string platform)
     {
-        string ini = Path.Combine(Application.streamingAssetsPath, "config.ini");
-        File.WriteAllText(ini, File.ReadAllText(ini).Replace("apus_android", platform));
+        TestHost.Setting("CONFIG_OF_PLATFORM_NAME", platform);
         GameObject root = TestHost.StartLauncher();
         TestHost.RunUntil(() => TestHost.State >= LauncherState.EWaitSdk);
         return root;

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
@@ -90,6 +91,21 @@ public static class TestHost
                 File.Copy(file, target);
             }
         }
+    }
+
+    // Writes a file, making its folder.
+    public static string Write(string path, string text)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
+        return path;
+    }
+
+    // Sets a key of the copied settings.
+    public static void Setting(string key, string value, string file = "config.ini")
+    {
+        string path = Path.Combine(Application.streamingAssetsPath, file);
+        File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), key + "=[^;]*;", key + "=" + value + ";"));
     }
 
     // The loading scene and the launcher, as Unity starts them.

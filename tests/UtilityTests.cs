@@ -12,13 +12,6 @@ public class UtilityTests
         TestHost.Reset();
     }
 
-    private static string write(string name, string text)
-    {
-        string path = Path.Combine(TestHost.Root, name);
-        File.WriteAllText(path, text);
-        return path;
-    }
-
     [Fact]
     public void HostUtilRotatesThroughTheConfiguredHosts()
     {
@@ -34,8 +27,8 @@ public class UtilityTests
     [Fact]
     public void FileXmlParserReadsFoldersAndMergesLists()
     {
-        string main = write("main.xml", "<fs v=\"1\"><d u=\"a\" v=\"1\" s=\"10\" z=\"5\" p=\"1\"/><f n=\"ui\"><f n=\"x\"><d u=\"b\" v=\"1\" s=\"20\" p=\"2\"/></f></f></fs>");
-        string patch = write("patch.xml", "<fs v=\"2\" md5=\"m\"><d u=\"a\" v=\"2\" s=\"1\" z=\"1\"/><d u=\"c\" v=\"2\" s=\"1\" z=\"1\"/></fs>");
+        string main = TestHost.Write(TestHost.Root + "/main.xml", "<fs v=\"1\"><d u=\"a\" v=\"1\" s=\"10\" z=\"5\" p=\"1\"/><f n=\"ui\"><f n=\"x\"><d u=\"b\" v=\"1\" s=\"20\" p=\"2\"/></f></f></fs>");
+        string patch = TestHost.Write(TestHost.Root + "/patch.xml", "<fs v=\"2\" md5=\"m\"><d u=\"a\" v=\"2\" s=\"1\" z=\"1\"/><d u=\"c\" v=\"2\" s=\"1\" z=\"1\"/></fs>");
         FileXmlParser parser = new FileXmlParser();
         Dictionary<string, VersionFile> files = parser.parseFile(main);
         Assert.Equal(new[] { "a", "ui/x/b" }, files.Keys);

@@ -17,18 +17,6 @@ public class VersionUpdateTests
         TestHost.Reset();
     }
 
-    private static void config(string key, string value)
-    {
-        string path = Path.Combine(Application.streamingAssetsPath, "config.ini");
-        File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), key + "=[^;]*;", key + "=" + value + ";"));
-    }
-
-    private static void cdn(string path, string text)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(TestHost.Cdn, path)));
-        File.WriteAllText(Path.Combine(TestHost.Cdn, path), text);
-    }
-
     private void start()
     {
         m_root = TestHost.StartLauncher();
@@ -62,7 +50,7 @@ public class VersionUpdateTests
     [Fact]
     public void NothingToUpdateGoesOnToLoadTheGame()
     {
-        cdn("version.txt", "big=1;small=1;url=");
+        TestHost.Write(TestHost.Cdn + "/version.txt", "big=1;small=1;url=");
         start();
         runUntilLoaded();
         TestHost.RunFrames(1);
@@ -75,12 +63,12 @@ public class VersionUpdateTests
     [Fact]
     public void UpdateDownloadsWritesUnzipsAndMergesTheList()
     {
-        config("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
+        TestHost.Setting("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
         string list = Path.Combine(Application.streamingAssetsPath, "files.xml");
         File.WriteAllText(list, File.ReadAllText(list).Replace("</fs>", "<d u=\"keep.txt\" v=\"1\" s=\"1\" z=\"1\"/><d u=\"data/news.txt\" v=\"1\" s=\"1\" z=\"1\"/></fs>"));
-        cdn("2/files.xml", File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml"))
+        TestHost.Write(TestHost.Cdn + "/2/files.xml", File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml"))
             .Replace("</fs>", "<d u=\"cfg/big.bin\" v=\"2\" s=\"1048576\" z=\"1048576\"/></fs>"));
-        cdn("2/cfg/big.bin", new string('x', 1048576));
+        TestHost.Write(TestHost.Cdn + "/2/cfg/big.bin", new string('x', 1048576));
         // The window refreshes the size label once 2 s of play time have passed since the last time.
         TestHost.RunUntil(() => Time.realtimeSinceStartup > 2);
         HashSet<string> texts = new HashSet<string>();
@@ -105,7 +93,7 @@ public class VersionUpdateTests
     [Fact]
     public void OffWifiTheUpdateWaitsForConsent()
     {
-        config("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
+        TestHost.Setting("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
         Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
         start();
         runUntilAlert();
@@ -134,10 +122,10 @@ public class VersionUpdateTests
     [Fact]
     public void UpdatedPluginsAskForARestart()
     {
-        config("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
-        cdn("2/files.xml", File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml"))
+        TestHost.Setting("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
+        TestHost.Write(TestHost.Cdn + "/2/files.xml", File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml"))
             .Replace("</fs>", "<d u=\"Plugins/code.dll\" v=\"2\" s=\"4\" z=\"4\"/></fs>"));
-        cdn("2/Plugins/code.dll", "code");
+        TestHost.Write(TestHost.Cdn + "/2/Plugins/code.dll", "code");
         start();
         runUntilAlert();
         Assert.Equal("The update is installed. Please restart the game.", TestHost.Text(m_root, "Alert/Label"));
@@ -149,13 +137,13 @@ public class VersionUpdateTests
     [Fact]
     public void ZipsThatCannotBeUnpackedStopTheUpdate()
     {
-        cdn("bundle/res_bundle.zip", "not a zip");
+        TestHost.Write(TestHost.Cdn + "/bundle/res_bundle.zip", "not a zip");
         start();
         runUntilText("Could not unpack the update");
         Assert.False(File.Exists(TestHost.Save + "update.tmp"));
         // An update's zip with an entry beside its folder (a soft hyphen fools a culture-aware prefix check).
         TestHost.Reset();
-        config("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
+        TestHost.Setting("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
         using (ZipArchive zip = new ZipArchive(File.Create(Path.Combine(TestHost.Cdn, "2/data/pack.zip")), ZipArchiveMode.Create))
         {
             zip.CreateEntry("../data\u00AD/escaped.txt");
@@ -169,7 +157,7 @@ public class VersionUpdateTests
     [Fact]
     public void NewBigVersionShowsTheStoreDialog()
     {
-        cdn("version.txt", "big=2;small=0;url=http://store.example/game");
+        TestHost.Write(TestHost.Cdn + "/version.txt", "big=2;small=0;url=http://store.example/game");
         start();
         runUntilText("A new version is in the store");
         Assert.True(TestHost.AlertShown(m_root));
@@ -193,20 +181,20 @@ public class VersionUpdateTests
     [Fact]
     public void UnreachableFilesAreRetriedUntilTheyAreBack()
     {
-        config("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
-        config("CONFIG_OF_RETRY_DOWNLOAD_VERSION_FILE_SECOND", "1");
+        TestHost.Setting("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
+        TestHost.Setting("CONFIG_OF_RETRY_DOWNLOAD_VERSION_FILE_SECOND", "1");
         string version = File.ReadAllText(Path.Combine(TestHost.Cdn, "version.txt"));
         string list = File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml"));
         File.Delete(Path.Combine(TestHost.Cdn, "version.txt"));
         File.Delete(Path.Combine(TestHost.Cdn, "2/files.xml"));
         start();
         runUntilText("Update check failed, retrying in 1 seconds");
-        cdn("version.txt", "<html>Sign in to the Wi-Fi; big=x</html>");
+        TestHost.Write(TestHost.Cdn + "/version.txt", "<html>Sign in to the Wi-Fi; big=x</html>");
         TestHost.RunUntil(() => Step == VersionUpState.DOWN_VER_FILE);
         TestHost.RunUntil(() => Step == VersionUpState.DOWN_VER_FILE_RETRY);
-        cdn("version.txt", version);
+        TestHost.Write(TestHost.Cdn + "/version.txt", version);
         runUntilText("Download failed, retrying...");
-        cdn("2/files.xml", list);
+        TestHost.Write(TestHost.Cdn + "/2/files.xml", list);
         runUntilLoaded();
         Assert.StartsWith("big=1;small=2;", saved("version.txt"));
     }
@@ -214,7 +202,7 @@ public class VersionUpdateTests
     [Fact]
     public void ServerBehindTheClientWaits()
     {
-        cdn("version.txt", "big=1;small=0;url=");
+        TestHost.Write(TestHost.Cdn + "/version.txt", "big=1;small=0;url=");
         start();
         runUntilText("The server is being updated, please wait");
         TestHost.RunFrames(20);
@@ -241,8 +229,8 @@ public class VersionUpdateTests
         TestHost.Reset();
         Directory.CreateDirectory(Application.persistentDataPath);
         Directory.Move(keep, TestHost.Save);
-        cdn("version.txt", "big=1;small=3;url=");
-        cdn("3/files.xml", File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml")));
+        TestHost.Write(TestHost.Cdn + "/version.txt", "big=1;small=3;url=");
+        TestHost.Write(TestHost.Cdn + "/3/files.xml", File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml")));
         start();
         runUntilLoaded();
         Assert.DoesNotContain(AndroidDevice.calls, c => c.StartsWith("StartDownLoad"));
@@ -253,7 +241,7 @@ public class VersionUpdateTests
     [Fact]
     public void FailedWriteStopsTheUpdate()
     {
-        config("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
+        TestHost.Setting("CONFIG_OF_DOWNLOAD_BUNDLE_URL", "");
         Directory.CreateDirectory(TestHost.Save + "data/news.txt");
         start();
         runUntilText("Could not save the update");
