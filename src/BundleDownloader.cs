@@ -361,6 +361,10 @@ public class BundleDownloader
             }
             catch (Exception)
             {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
                 return false;
             }
         }

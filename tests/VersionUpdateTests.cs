@@ -155,6 +155,21 @@ public class VersionUpdateTests
     }
 
     [Fact]
+    public void MissingBundleIsFetchedAfterOneRetryOnceItIsServed()
+    {
+        string bundle = Path.Combine(TestHost.Cdn, "bundle/res_bundle.zip");
+        byte[] zip = File.ReadAllBytes(bundle);
+        File.Delete(bundle);
+        start();
+        runUntilAlert();
+        Assert.Equal("Download failed. Try again?", TestHost.Text(m_root, "Alert/Label"));
+        File.WriteAllBytes(bundle, zip);
+        TestHost.Click(m_root, "Alert/okBtn");
+        runUntilLoaded();
+        Assert.True(File.Exists(TestHost.Save + "res/bundle.txt"));
+    }
+
+    [Fact]
     public void NewBigVersionShowsTheStoreDialog()
     {
         TestHost.Write(TestHost.Cdn + "/version.txt", "big=2;small=0;url=http://store.example/game");
