@@ -87,6 +87,12 @@ public class PlatformBase
 		}
 	}
 
+	// The game's purchase handler: a single slot, the last one set wins.
+	public void setChargeCallBack(Action<bool, string> cb)
+	{
+		m_chargeCb = cb;
+	}
+
 	public virtual void charge_cb(string str)
 	{
 		if (m_chargeCb != null)

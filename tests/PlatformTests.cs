@@ -13,17 +13,6 @@ public class PlatformTests
         TestHost.Reset();
     }
 
-    // Google Play with a purchase callback, which nothing in the code sets.
-    private class ChargedGooglePlay : PlatformAndroidGooglePlay
-    {
-        public readonly List<string> got = new List<string>();
-
-        public ChargedGooglePlay()
-        {
-            m_chargeCb = (ok, order) => got.Add(ok + ":" + order);
-        }
-    }
-
     // Starts the launcher on the channel and runs it up to the SDK init.
     private static GameObject start(string platform)
     {
@@ -107,17 +96,18 @@ public class PlatformTests
     }
 
     [Fact]
-    public void FaildOrdersReachOnlyGooglePlay()
+    public void PurchaseAnswersReachTheGameAndFaildOrdersOnlyOnGooglePlay()
     {
-        TestHost.StartLauncher();
-        TestHost.RunFrames(1);
-        ChargedGooglePlay gp = new ChargedGooglePlay();
-        PlatformManager.Instance.curPlatform = gp;
+        start("googleplay");
+        PlatformBase gp = PlatformManager.Instance.curPlatform;
+        List<string> got = new List<string>();
+        gp.setChargeCallBack((ok, order) => got.Add(ok + ":" + order));
+        send("purchase", "p");
         send("faild_orders", "a|b");
         send("purchase_faild", "x");
         gp.channelType = PlatformChannelType.Android_Alvenix;
         send("faild_orders", "c");
-        Assert.Equal(new[] { "True:a", "True:b", "False:" }, gp.got);
+        Assert.Equal(new[] { "True:p", "True:a", "True:b", "False:" }, got);
     }
 
     [Fact]
