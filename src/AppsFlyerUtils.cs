@@ -12,6 +12,7 @@ public sealed class AppsFlyerUtils
     private static readonly string DOWNLOAD_RES_COMPLETE_KEY = "app_download_res_complete";                 //资源下载完成
     private static readonly string UNZIP_RES_START_KEY = "app_unzip_res_start";                             //开始解压资源
     private static readonly string UNZIP_RES_COMPLETE_KEY = "app_unzip_res_complete";                       //资源解压完成
+    private static readonly string GAME_START_KEY = "app_game_start";                                       //开始进入游戏
     
     /// <summary>
     /// 本次运行中已处理过的KEY
@@ -76,6 +77,7 @@ public sealed class AppsFlyerUtils
     /// </summary>
     public static void log_game_start()
     {
+        log_once(GAME_START_KEY);
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ public class BridgeTests
         Action[] logs =
         {
             AppsFlyerUtils.log_first_launch, AppsFlyerUtils.log_download_bundle, AppsFlyerUtils.log_download_complete,
-            AppsFlyerUtils.log_unzip_bundle_start, AppsFlyerUtils.log_unzip_bundle_end,
+            AppsFlyerUtils.log_unzip_bundle_start, AppsFlyerUtils.log_unzip_bundle_end, AppsFlyerUtils.log_game_start,
         };
         for (int start = 0; start < 2; start++)
         {
@@ -76,7 +76,7 @@ public class BridgeTests
             AppsFlyerUtils.log_repeate("r");
             AppsFlyerUtils.log_repeate("r");
         }
-        string[] expected = { "app_first_launch", "app_download_res", "app_download_res_complete", "app_unzip_res_start", "app_unzip_res_complete", "r", "r", "r", "r" };
+        string[] expected = { "app_first_launch", "app_download_res", "app_download_res_complete", "app_unzip_res_start", "app_unzip_res_complete", "app_game_start", "r", "r", "r", "r" };
         Assert.Equal(expected.Select(e => "appsflyer_log(" + e + ")"), AndroidDevice.calls);
     }
 
