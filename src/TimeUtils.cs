@@ -108,9 +108,8 @@ public class TimeUtils
     public static int getUnixTimeInt(DateTime time)
     {
         int ret = 0;
-        // Measures from local-time epoch, unlike GetTime, which uses UTC.
-        System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-        ret = (int)((time - startTime).TotalSeconds);
+        // Unix seconds, as GetTime gives; a time not marked UTC is taken as local.
+        ret = (int)((time.ToUniversalTime() - timeStamp).TotalSeconds);
         return ret;
     }
 

@@ -65,7 +65,19 @@ public class UtilityTests
         Assert.Equal("62:05", TimeUtils.formatShotTime(3725));
         DateTime day = TimeUtils.getDateTime(86400);
         Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc), day);
-        Assert.Equal(86400, TimeUtils.getUnixTimeInt(day.ToLocalTime()));
+        // Unix seconds on a summer date, where daylight saving is in force.
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "America/New_York");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.Equal(1719849600, TimeUtils.getUnixTimeInt(new DateTime(2024, 7, 1, 12, 0, 0, DateTimeKind.Local)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
         Assert.Equal(new[] { 0, 45, 68 }, new[] { TimeUtils.GetCostByTime(90, 4, 0), TimeUtils.GetCostByTime(90, 4, 3601), TimeUtils.GetCostByTime(90, 4, 7201) });
         Assert.InRange(TimeUtils.getLeftTime(TimeUtils.GetTime() - 10, 100), 89, 90);
         Assert.Equal(0, TimeUtils.getLeftTime(TimeUtils.GetTime() - 200, 100));
