@@ -145,14 +145,12 @@ public class ConfigFileParser
 		string line, sectionName, key, value;
 		SectionInfo curSectionInfo = null;
 		
-		// Lines are not trimmed here, unlike parseWithFilePath. With CRLF content each line keeps
-		// a trailing '\r', so a record no longer ends with ';' and parsing stops. Indented lines
-		// are treated the same way.
+		// Lines are trimmed, as in parseWithFilePath, so CRLF content and indented lines parse alike.
 		string[] splited = content.Split('\n');
 		int i= 0;
 		while(i < splited.Count())
 		{
-			line = splited[i];
+			line = splited[i].Trim();
 			i++;
 			if (line == null || line.Length == 0)
 			{

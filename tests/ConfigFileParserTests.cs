@@ -31,7 +31,8 @@ public class ConfigFileParserTests
     public void MergesFilesAndEditsSections()
     {
         m_cfg.parseWithFilePath(TestHost.Write(TestHost.Root + "/a.ini", "[S]\na=1;\nb=old {0};\n[H]\nh=x,y;\n"));
-        m_cfg.parseWithFileContent("[S]\na=2;\nc=3;\n");
+        // Content saved with CRLF ends reads as with LF ones.
+        m_cfg.parseWithFileContent("[S]\r\na=2;\r\nc=3;\r\n");
         Assert.Equal("2", m_cfg.getValue("S", "a"));
         m_cfg.replaceStr("S", "{0}", "new");
         Assert.Equal(new[] { "2", "old new", "3" }, m_cfg.getAll("S"));
