@@ -42,6 +42,9 @@ public class AccountTests : IDisposable
         Assert.Equal(uid, answer(a => other.fbLogin("fb1", u => a(u), e => a(e))));
         Assert.True(other.isBindFacebook);
         Assert.Equal("Zoë Ann", other.fbName);
+        // The login put this device on that account, so its unbind frees the id.
+        Assert.Equal("ok", answer(a => other.fbUnBind(() => a("ok"), e => a(e))));
+        Assert.Equal(false, checkFb());
     }
 
     [Fact]

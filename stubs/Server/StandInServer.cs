@@ -93,7 +93,13 @@ public static class StandInServer
 			route(k.prefix + "login", (r, device) =>
 			{
 				Dictionary<string, string> account = boundTo(k.idField, r.Query[k.idParam].ToString());
-				return account == null ? answer("error", k.notBound.ToString()) : answer("ok", loginInfo(account, device));
+				if (account == null)
+				{
+					return answer("error", k.notBound.ToString());
+				}
+				// The device is now on the account it logged in to.
+				deviceUid[device] = account["uid"];
+				return answer("ok", loginInfo(account, device));
 			});
 			route(k.prefix + "bind", (r, device) =>
 			{
