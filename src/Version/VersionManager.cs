@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -267,7 +266,7 @@ namespace IxleVo
             AppsFlyerUtils.log_unzip_bundle_end();
             m_state = VersionUpState.UNZIP_BUNDLE_FINISH;
             // Next frame, so the window sees UNZIP_BUNDLE_FINISH.
-            nextFrame(startSmallUpdate);
+            WWWLoader.Instance.DelayCall(0, startSmallUpdate);
         }
         #endregion
 
@@ -396,7 +395,7 @@ namespace IxleVo
                 // All loaded, zips still unzipping: the window only shows RELEASE_RES, so the
                 // manager goes on each frame by itself.
                 m_state = VersionUpState.RELEASE_RES;
-                nextFrame(onUpdating);
+                WWWLoader.Instance.DelayCall(0, onUpdating);
             }
         }
 
@@ -502,17 +501,6 @@ namespace IxleVo
                 return info;
             }
             return null;
-        }
-
-        private static void nextFrame(Action action)
-        {
-            WWWLoader.Instance.StartCoroutine(waitFrame(action));
-        }
-
-        private static IEnumerator waitFrame(Action action)
-        {
-            yield return null;
-            action();
         }
     }
 }
