@@ -118,7 +118,7 @@ public class BridgeTests
         string[] answers = { "fb_share_callback", "fb_invit_callback", "fb_check_pagelike" };
         foreach (string answer in answers)
         {
-            new AndroidJavaClass("com.unity3d.player.UnityPlayer").CallStatic("UnitySendMessage", "NativeAndUnityBridge", answer, "1");
+            TestHost.Send(answer, "1");
         }
         Assert.Equal(new[] { "share 1", "invite 1", "like 1" }, got);
         AndroidBridge.setShareCallBack(null);

@@ -22,12 +22,6 @@ public class PlatformTests
         return root;
     }
 
-    // The Java side's answer.
-    private static void send(string method, string arg)
-    {
-        new AndroidJavaClass("com.unity3d.player.UnityPlayer").CallStatic("UnitySendMessage", "NativeAndUnityBridge", method, arg);
-    }
-
     [Fact]
     public void EachChannelNameGivesItsChannel()
     {
@@ -68,9 +62,9 @@ public class PlatformTests
         if (native)
         {
             TestHost.RunFrames(3);
-            send("sdk_init", "0");
+            TestHost.Send("sdk_init", "0");
             Assert.Equal(LauncherState.EWaitSdk, TestHost.State);
-            send("sdk_init", "1");
+            TestHost.Send("sdk_init", "1");
             Assert.Equal(LauncherState.EObbFatch, TestHost.State);
         }
     }
@@ -87,11 +81,11 @@ public class PlatformTests
         start("longyuan_android");
         PlatformManager.Instance.login(() => ok++, () => fail++);
         Assert.Contains("login(NativeAndUnityBridge)", AndroidDevice.calls);
-        send("login_callback", "u42");
+        TestHost.Send("login_callback", "u42");
         Assert.Equal((2, 0), (ok, fail));
         Assert.Equal("u42", PlatformManager.Instance.getAccount());
         PlatformManager.Instance.login(() => ok++, () => fail++);
-        send("login_callback", "0");
+        TestHost.Send("login_callback", "0");
         Assert.Equal((2, 1), (ok, fail));
     }
 
@@ -102,11 +96,11 @@ public class PlatformTests
         PlatformBase gp = PlatformManager.Instance.curPlatform;
         List<string> got = new List<string>();
         gp.setChargeCallBack((ok, order) => got.Add(ok + ":" + order));
-        send("purchase", "p");
-        send("faild_orders", "a|b");
-        send("purchase_faild", "x");
+        TestHost.Send("purchase", "p");
+        TestHost.Send("faild_orders", "a|b");
+        TestHost.Send("purchase_faild", "x");
         gp.channelType = PlatformChannelType.Android_Alvenix;
-        send("faild_orders", "c");
+        TestHost.Send("faild_orders", "c");
         Assert.Equal(new[] { "True:p", "True:a", "True:b", "False:" }, got);
     }
 
@@ -122,7 +116,7 @@ public class PlatformTests
     public void GooglePlayWaitsForTheObbThenChecksTheVersion()
     {
         start("googleplay");
-        send("sdk_init", "1");
+        TestHost.Send("sdk_init", "1");
         TestHost.RunFrames(5);
         Assert.Equal(LauncherState.EObbCheck, TestHost.State);
         Assert.Contains("FetchOBB()", AndroidDevice.calls);

@@ -155,6 +155,12 @@ public static class TestHost
         return root.transform.Find("Alert").gameObject.activeSelf;
     }
 
+    // The Java side's answer to the bridge.
+    public static void Send(string method, string arg)
+    {
+        new AndroidJavaClass("com.unity3d.player.UnityPlayer").CallStatic("UnitySendMessage", "NativeAndUnityBridge", method, arg);
+    }
+
     // A click on a loading-screen button, as NGUI sends it.
     public static void Click(GameObject root, string path)
     {
