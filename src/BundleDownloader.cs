@@ -125,6 +125,9 @@ public class BundleDownloader
 
     private static void startDownLoad(string url, string savepath, string filename)
     {
+        // A retry or a new Init starts over, so checkDownLoad follows only the download started here.
+        m_useWWW = false;
+        m_useSocket = false;
         int state = AndroidBridge.activityObj.Call<Int32>("StartDownLoad", url, savepath, filename);
 
         if ( state == 1)
@@ -172,7 +175,7 @@ public class BundleDownloader
             }
             else
             {
-                procSuccess();
+                curState = BundleDownLoadState.EFaild;
             }
         }, null, 10);  //10秒超时
         setProcess(getString("VERSION_MSG_DOWNLOADING"));
@@ -383,12 +386,19 @@ public class BundleDownloader
                         downloadLength += readSize;
                         waitingTime = Time.realtimeSinceStartup;
                     }
+                    else
+                    {
+                        // Read gives 0 only at the end of the stream.
+                        finish = true;
+                    }
                 }
                 if (Time.realtimeSinceStartup - waitingTime > 120.0f)
                 {
-                    return -1f;
+                    // The catch below closes the file and the stream, so a retry can open the file again.
+                    throw new TimeoutException();
                 }
-                return downloadLength * 1f / (remainLength + downloadLength);
+                // A length of -1 is unknown (a chunked answer): no share can be given.
+                return remainLength < 0 ? 0f : downloadLength * 1f / (remainLength + downloadLength);
             }
             catch (Exception)
             {
@@ -413,11 +423,14 @@ public class BundleDownloader
 
         public bool isFinish()
         {
-            if (remainLength <= 0)
+            // A known length ends at 0 left; an unknown one at the end of the stream.
+            if (remainLength == 0 || (finish && remainLength < 0))
             {
                 fs.Flush();
                 fs.Close();
                 networkStream.Close();
+                // A file from an earlier download gives way, as File.Move does not overwrite.
+                File.Delete(RealSavePath);
                 File.Move(RealSavePath + ".dltemp", RealSavePath);
                 return true;
             }

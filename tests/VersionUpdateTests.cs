@@ -3,6 +3,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Text.RegularExpressions;
 using IxleVo;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using UnityEngine;
 using Version;
 using Xunit;
@@ -167,6 +169,29 @@ public class VersionUpdateTests
         TestHost.Click(m_root, "Alert/okBtn");
         runUntilLoaded();
         Assert.True(File.Exists(TestHost.Save + "res/bundle.txt"));
+    }
+
+    [Fact]
+    public void BundleSentInChunksIsFetchedWhole()
+    {
+        byte[] zip = File.ReadAllBytes(Path.Combine(TestHost.Cdn, "bundle/res_bundle.zip"));
+        string url = "http://127.0.0.1:" + (TestHost.Port + 1);
+        WebApplication chunked = WebApplication.Create();
+        chunked.Urls.Add(url);
+        // No length is set, so the answer goes out in chunks.
+        chunked.MapGet("/res_bundle.zip", (HttpContext c) => c.Response.Body.WriteAsync(zip).AsTask());
+        chunked.StartAsync().Wait();
+        try
+        {
+            TestHost.Setting("CONFIG_OF_DOWNLOAD_BUNDLE_URL", url + "/res_bundle.zip");
+            start();
+            runUntilLoaded();
+            Assert.True(File.Exists(TestHost.Save + "res/bundle.txt"));
+        }
+        finally
+        {
+            chunked.StopAsync().Wait();
+        }
     }
 
     [Fact]

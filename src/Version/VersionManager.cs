@@ -208,8 +208,6 @@ namespace IxleVo
         {
             string url = getSetting(AppConfig.CONFIG_OF_DOWNLOAD_BUNDLE_URL);
             Directory.CreateDirectory(FileUtils.getSaveFilePath());
-            // A zip left by an unzip cut short would stop the downloader's final move.
-            File.Delete(getBundleZipPath());
             BundleDownloader.Init(url, FileUtils.getSaveFilePath(), FileUtils.getFileName(url), 0);
             AppsFlyerUtils.log_download_bundle();
             m_state = VersionUpState.DOWN_BUNDLE_UPDATING;
