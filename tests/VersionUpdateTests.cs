@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using IxleVo;
 using Microsoft.AspNetCore.Builder;
@@ -227,6 +230,8 @@ public class VersionUpdateTests
         string list = File.ReadAllText(Path.Combine(TestHost.Cdn, "2/files.xml"));
         File.Delete(Path.Combine(TestHost.Cdn, "version.txt"));
         File.Delete(Path.Combine(TestHost.Cdn, "2/files.xml"));
+        string news = File.ReadAllText(Path.Combine(TestHost.Cdn, "2/data/news.txt"));
+        File.Delete(Path.Combine(TestHost.Cdn, "2/data/news.txt"));
         start();
         runUntilText("Update check failed, retrying in 1 seconds");
         TestHost.Write(TestHost.Cdn + "/version.txt", "<html>Sign in to the Wi-Fi; big=x</html>");
@@ -234,9 +239,44 @@ public class VersionUpdateTests
         TestHost.RunUntil(() => Step == VersionUpState.DOWN_VER_FILE_RETRY);
         TestHost.Write(TestHost.Cdn + "/version.txt", version);
         runUntilText("Download failed, retrying...");
-        TestHost.Write(TestHost.Cdn + "/2/files.xml", list);
+        CountingProxy proxy = new CountingProxy();
+        IWebProxy direct = HttpClient.DefaultProxy;
+        HttpClient.DefaultProxy = proxy;
+        try
+        {
+            TestHost.Write(TestHost.Cdn + "/2/files.xml", list);
+            TestHost.RunUntil(() => proxy.news > 0);
+            float first = Time.realtimeSinceStartup;
+            TestHost.RunUntil(() => Time.realtimeSinceStartup > first + 0.5f);
+            Assert.Equal(1, proxy.news);
+        }
+        finally
+        {
+            HttpClient.DefaultProxy = direct;
+        }
+        TestHost.Write(TestHost.Cdn + "/2/data/news.txt", news);
         runUntilLoaded();
         Assert.StartsWith("big=1;small=2;", saved("version.txt"));
+        Assert.Equal(news, saved("data/news.txt"));
+    }
+
+    // Goes direct, counting the requests for news.txt.
+    private class CountingProxy : IWebProxy
+    {
+        public int news;
+
+        public ICredentials Credentials { get; set; }
+
+        public Uri GetProxy(Uri uri)
+        {
+            return null;
+        }
+
+        public bool IsBypassed(Uri uri)
+        {
+            news += uri.AbsolutePath.EndsWith("/news.txt") ? 1 : 0;
+            return true;
+        }
     }
 
     [Fact]

@@ -65,8 +65,9 @@ namespace Version
 			};
 			Action<string> func3 = (string error) =>
 				{
-				// A failed download retries straight away with no limit.
-				run(loaded);
+				// A failed download is tried again after the settings' retry wait, as the file list is.
+				int wait = int.Parse(ConfigFileParser.Instance.getValue(AppConfig.CONFIG_OF_SECTION_SETTING, AppConfig.CONFIG_OF_RETRY_DOWNLOAD_VERSION_FILE_SECOND));
+				WWWLoader.Instance.DelayCall(wait, () => run(loaded));
 			};		
 			url = GameLauncher.getCDNUrl() + "/" + m_vmd5 + "/" + m_filePath;
 
