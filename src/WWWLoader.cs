@@ -61,6 +61,10 @@ public class WWWLoader : IxleVoMonoBehaviour
             {
                 m_wwwDict[url].assetBundle.Unload(false);
             }
+            if (www != null)
+            {
+                www.Dispose();
+            }
             m_wwwDict.Remove(url);
         }
     }
@@ -81,7 +85,7 @@ public class WWWLoader : IxleVoMonoBehaviour
             }
             yield return new WaitForSeconds(0.1f);
         }
-        doCallback(url, onSuccess, onError, durationtime > watitime);
+        doCallback(url, www, onSuccess, onError, durationtime > watitime && !www.isDone);
     }
 
     private IEnumerator postData(string url, byte[] data, Action<WWW> onSuccess, Action<string> onError, float watitime = 10, Dictionary<string, string> header = null)
@@ -98,20 +102,23 @@ public class WWWLoader : IxleVoMonoBehaviour
             }
             yield return new WaitForSeconds(0.1f);
         }
-        doCallback(url, onSuccess, onError, durationtime > watitime);
+        doCallback(url, www, onSuccess, onError, durationtime > watitime && !www.isDone);
     }
 
-    private void doCallback(string url, Action<UnityEngine.WWW> onSuccess, Action<string> onError, bool istimeout=false)
+    private void doCallback(string url, WWW www, Action<UnityEngine.WWW> onSuccess, Action<string> onError, bool istimeout=false)
     {
-        // If the URL was disposed while waiting, no callback fires.
+        // If the URL was disposed while waiting, no callback fires. Each request answers with its own
+        // WWW, and a failed one leaves a later request to the same URL in the table.
         if (m_wwwDict.ContainsKey(url))
         {
-            WWW www = m_wwwDict[url];
             if (www.error != null || istimeout)
             {
                 // Read before dispose removes the entry; after a timeout this can be null.
                 String error = www.error;
-                dispose(url, true);
+                if (m_wwwDict[url] == www)
+                {
+                    dispose(url, true);
+                }
                 if (onError != null)
                 {
                     onError(error);

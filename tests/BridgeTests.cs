@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,17 @@ public class BridgeTests
         Assert.Null(loader.getWWW(cdn + "none.txt") ?? loader.getWWW(slow));
         loader.dispose(cdn + "version.txt");
         Assert.Null(loader.getWWW(cdn + "version.txt"));
+        // Two requests to one URL, the second done before the first calls back: each answers with its own.
+        string twice = cdn + "2/data/news.txt";
+        List<string> texts = new List<string>();
+        for (int i = 0; i < 2; i++)
+        {
+            TestHost.Write(TestHost.Cdn + "/2/data/news.txt", "text " + i);
+            loader.load(twice, w => texts.Add(w.text));
+            Assert.True(SpinWait.SpinUntil(() => loader.getWWW(twice).isDone, 5000));
+        }
+        TestHost.RunUntil(() => texts.Count == 2);
+        Assert.Equal(new[] { "text 0", "text 1" }, texts);
     }
 
     [Fact]
