@@ -22,6 +22,7 @@ public class GameLauncher : MonoBehaviour
 
 	private GameObject m_alert;
 	private UIButton m_okButton;
+	private Vector3 m_okBtnPos;
 	private UILabel m_okBtnLb;
 	private UIButton m_cancelButton;
 	private UILabel m_cancelBtnLb;
@@ -162,6 +163,7 @@ public class GameLauncher : MonoBehaviour
 
 		m_alert = m_defaultLoad.transform.FindChild("Alert").gameObject;
 		m_okButton = m_alert.transform.FindChild("okBtn").GetComponent<UIButton>();
+		m_okBtnPos = m_okButton.transform.localPosition;
 		m_okBtnLb = m_alert.transform.FindChild("okBtn/Label").GetComponent<UILabel>();
 		m_cancelButton = m_alert.transform.FindChild("cancelBtn").GetComponent<UIButton>();
 		m_cancelBtnLb = m_alert.transform.FindChild("cancelBtn/Label").GetComponent<UILabel>();
@@ -226,6 +228,9 @@ public class GameLauncher : MonoBehaviour
 		m_alertInfo.text = info;
 		m_okBtnLb.text = okBtnTxt;
 		m_cancelBtnLb.text = cancelBtnTxt;
+		// Both buttons back in place, after a one-button dialog.
+		m_cancelButton.gameObject.SetActive(true);
+		m_okButton.transform.localPosition = m_okBtnPos;
 		m_okFunc = okFunc;
 		m_cancelFunc = cancelFunc;
 		UIEventListener.Get(m_okButton.gameObject).onClick = new UIEventListener.VoidDelegate(onClickOk);
@@ -241,7 +246,7 @@ public class GameLauncher : MonoBehaviour
 		}
 		m_alertInfo.text = info;
 		m_okBtnLb.text = okBtnTxt;
-		// The cancel button stays hidden after this; showAlert never shows it again.
+		// The cancel button stays hidden, and the ok button centred, until the next showAlert.
 		m_cancelButton.gameObject.SetActive(false);
 		m_okButton.transform.localPosition = new Vector3(0f, m_okButton.transform.localPosition.y, 0f);
 		m_okFunc = okFunc;

@@ -38,6 +38,8 @@ public class LauncherTests
     public void BackKeyShowsTheExitDialogWhoseCancelClosesItAndOkQuits()
     {
         GameObject root = TestHost.StartLauncher();
+        Transform ok = root.transform.Find("Alert/okBtn");
+        ok.localPosition = new Vector3(-90, -40, 0);
         pressBack();
         Assert.False(TestHost.AlertShown(root));
         TestHost.RunUntil(() => TestHost.State >= LauncherState.ESdkInit);
@@ -49,7 +51,13 @@ public class LauncherTests
         TestHost.Click(root, "Alert/cancelBtn");
         Assert.False(TestHost.AlertShown(root));
         Assert.True(Application.RunFrame());
+        // After a one-button dialog, the next dialog has both buttons where they were.
+        GameLauncher.Instance.showAlertOneBtn("one", "OK", "Quit");
+        Assert.False(root.transform.Find("Alert/cancelBtn").gameObject.activeSelf);
+        TestHost.Click(root, "Alert/okBtn");
         pressBack();
+        Assert.True(root.transform.Find("Alert/cancelBtn").gameObject.activeSelf);
+        Assert.Equal(new Vector3(-90, -40, 0), ok.localPosition);
         TestHost.Click(root, "Alert/okBtn");
         Assert.False(Application.RunFrame());
     }
