@@ -60,6 +60,12 @@ public class UISortBehaviour : MonoBehaviour
 			Material[] sharedMaterials = m_renderer.sharedMaterials;
 			foreach (Material material in sharedMaterials)
 			{
+				// An empty slot stays empty, and has no copy to sort.
+				if (material == null)
+				{
+					list.Add(null);
+					continue;
+				}
 				if (!dictionary.TryGetValue(material, out var value))
 				{
 					if (isRect)
@@ -79,7 +85,7 @@ public class UISortBehaviour : MonoBehaviour
 				list.Add(value);
 			}
 			m_renderer.sharedMaterials = list.ToArray();
-			m_mats.AddRange(list);
+			m_mats.AddRange(list.FindAll(mat => mat != null));
 		}
 		isInit = true;
 		setCliping();

@@ -71,12 +71,13 @@ public class ComponentTests
         Transform bare = child(sort.transform);
         Renderer c = child(bare).gameObject.AddComponent<Renderer>();
         a.sharedMaterials = new[] { m1, m2 };
-        c.sharedMaterials = new[] { m1 };
+        c.sharedMaterials = new[] { m1, null };
         UIWidget widget = new GameObject("w").AddComponent<UIWidget>();
         widget.drawCall = new UIDrawCall();
         sort.init(widget, 2);
         Material[] copies = a.sharedMaterials;
         Assert.Same(copies[0], c.sharedMaterials[0]);
+        Assert.Null(c.sharedMaterials[1]);
         Assert.Empty(copies.Intersect(new[] { m1, m2 }));
         Assert.Same(m2.shader, copies[1].shader);
         Assert.All(new[] { sort.transform, a.transform, bare, c.transform }, t => Assert.Equal(LayerMask.NameToLayer("UI"), t.gameObject.layer));
