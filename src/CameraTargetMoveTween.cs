@@ -37,22 +37,22 @@ public class CameraTargetMoveTween : BaseTween
 
 	public override bool isEnd()
 	{
-		return m_time >= m_movetime;
+		// A destroyed camera ends the tween at once.
+		return m_time >= m_movetime || m_camera == null;
 	}
 
 	public override void onUpdate()
 	{
-		// A destroyed camera stops time advancing, so isEnd stays false and the driving coroutine
-		// keeps running.
 		if (m_camera != null)
 		{
 			m_time += Time.deltaTime;
 			// Time overshoots on the last frame; Lerp clamps t to 1, so the camera lands exactly
 			// on the target.
 			m_camera.transform.position = Vector3.Lerp(m_startPos, m_wantPos, m_time / m_movetime);
-			// Angles blend component-wise, so 350 to 10 degrees turns through 180 rather than the
-			// short way.
-			m_camera.transform.localEulerAngles = Vector3.Lerp(m_startEulerAngle, m_wantEulerAngle, m_time / m_movetime);
+			// Each angle turns the short way, so 350 to 10 degrees turns through 0.
+			m_camera.transform.localEulerAngles = new Vector3(Mathf.LerpAngle(m_startEulerAngle.x, m_wantEulerAngle.x, m_time / m_movetime),
+				Mathf.LerpAngle(m_startEulerAngle.y, m_wantEulerAngle.y, m_time / m_movetime),
+				Mathf.LerpAngle(m_startEulerAngle.z, m_wantEulerAngle.z, m_time / m_movetime));
 			if (m_updateCall != null)
 			{
 				m_updateCall();

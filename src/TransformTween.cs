@@ -43,13 +43,12 @@ public class TransformTween : BaseTween
 
 	public override bool isEnd()
 	{
-		return m_time >= m_movetime;
+		// A destroyed transform ends the tween at once.
+		return m_time >= m_movetime || m_transform == null;
 	}
 
 	public override void onUpdate()
 	{
-		// A destroyed transform freezes time, so isEnd never turns true and the finish callback
-		// never fires.
 		if (m_transform != null)
 		{
 			m_time += Time.deltaTime;

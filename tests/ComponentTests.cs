@@ -23,6 +23,7 @@ public class ComponentTests
         List<float> delayed = new List<float>();
         Transform[] ts = new Transform[8];
         Camera[] cams = { new GameObject("c").AddComponent<Camera>(), new GameObject("d").AddComponent<Camera>() };
+        cams[0].transform.localEulerAngles = new Vector3(0, 0, 350);
         TestHost.RunFrames(2);
         float t0 = Time.time;
         b.DelayCall(0.3f, () => delayed.Add(Time.time));
@@ -44,13 +45,18 @@ public class ComponentTests
         }
         GameObject.Destroy(cams[1].gameObject);
         Assert.All(ts.Take(4).Select((t, i) => value[i](t).y).Append(cams[0].transform.position.y), y => Assert.InRange(y, 0.001f, 1.999f));
-        TestHost.RunUntil(() => done.Count > 0);
+        // From 350 to 30 the short way: through 0 (360 here, as the stand-in keeps angles as set).
+        Assert.InRange(cams[0].transform.localEulerAngles.z, 350.001f, 389.999f);
+        // The tweens whose target went (at the end of the next frame) end at once.
+        TestHost.RunFrames(2);
+        Assert.Equal(ts.Skip(4).Append<object>(cams[1]), done);
+        TestHost.RunUntil(() => done.Count > 5);
         Assert.InRange(Time.time - t0, 0.45f, 0.9f);
         TestHost.RunFrames(3);
-        Assert.Equal(ts.Take(4).Append<object>(cams[0]), done);
+        Assert.Equal(ts.Skip(4).Append<object>(cams[1]).Concat(ts.Take(4)).Append(cams[0]), done);
         Assert.All(ts.Take(4).Select((t, i) => value[i](t)), v => Assert.Equal(to, v));
         Assert.Equal(to, cams[0].transform.position);
-        Assert.Equal(to * 10, cams[0].transform.localEulerAngles);
+        Assert.Equal(new Vector3(10, 20, 390), cams[0].transform.localEulerAngles);
         Assert.Single(delayed);
         Assert.True(delayed[0] >= t0 + 0.3f);
     }

@@ -19,6 +19,13 @@ namespace UnityEngine
         {
             return Math.Max(0f, Math.Min(1f, value));
         }
+
+        // From a toward b the short way round the circle, t clamped to 0..1.
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float delta = ((b - a) % 360f + 540f) % 360f - 180f;
+            return a + delta * Clamp01(t);
+        }
     }
 
     public struct Vector3
