@@ -26,7 +26,7 @@ public class DebugUtil
     {
         // Being in debug mode means only that the PlayerPrefs key is present, whatever its value.
         // Otherwise the server is asked: result(true) only when the body is exactly "ok",
-        // result(false) on a load error, and any other body calls nothing.
+        // result(false) on a load error or any other body.
         bool hasKey = PlayerPrefs.HasKey(key);
         if (hasKey)
         {
@@ -36,10 +36,7 @@ public class DebugUtil
         {
             WWWLoader.Instance.load(getidurl,
                 delegate(WWW www) {
-                    if (www.text == "ok")
-                    {
-                        result(true);
-                    }
+                    result(www.text == "ok");
                 },
                 delegate(string error) {
                     result(false);

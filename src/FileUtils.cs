@@ -153,8 +153,9 @@ public sealed class FileUtils
             {
                 File.Delete(filePath);
             }
-            FileStream fs = new FileStream(filePath, FileMode.CreateNew);
-            StreamWriter streamWriter = new StreamWriter(fs);
+            // Both are closed on the way out, even when a write throws.
+            using FileStream fs = new FileStream(filePath, FileMode.CreateNew);
+            using StreamWriter streamWriter = new StreamWriter(fs);
             streamWriter.Write(content);
             streamWriter.Flush();
             streamWriter.Close();
@@ -204,8 +205,8 @@ public sealed class FileUtils
             {
                 File.Delete(filePath);
             }
-            FileStream fs = new FileStream(filePath, FileMode.Create);
-            BinaryWriter bw = new BinaryWriter(fs);
+            using FileStream fs = new FileStream(filePath, FileMode.Create);
+            using BinaryWriter bw = new BinaryWriter(fs);
             bw.Write(buffer);
             bw.Flush();
             bw.Close();

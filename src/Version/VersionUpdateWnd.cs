@@ -163,9 +163,7 @@ namespace Version
                         if (updateNow == true)
                         {
                             StopSoundAndDestory();
-                            // This passes oldPercentValue itself as progress, so the bar shows p +
-                            // p*(1-p). With p = 0.2 that is 0.36.
-                            setProcessBarValue(oldPercentValue);
+                            setProcessBarValue(1f);
                             setLabelText("VERSIONUP_MSG_VERSIONUP_FINISH");
 
                             if (onUpdateComplete != null)
