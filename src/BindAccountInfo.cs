@@ -256,7 +256,7 @@ public class BindAccountInfo {
     }, (string error) => {
       LoggerHelper.Info("login url:" + url + " error:" + error, true);
       if (onError != null) {
-        onError(0);
+        onError(Err_Req_Error);
       }
       return;
     }, 10);
@@ -275,10 +275,8 @@ public class BindAccountInfo {
         string gid_ = jsonDataToString(jsd["gid"]);
         string fbid_ = jsonDataToString(jsd["fbid"]);
         string fbname_ = jsonDataToString(jsd["fbname"]);
-        string gamecenterid = string.Empty;
-        string gamecentername = string.Empty;
-        gamecenterid = jsonDataToString(jsd["gamecenterid"]);
-        gamecentername = jsonDataToString(jsd["gamecentername"]);
+        string gamecenterid = jsonDataToString(jsd["gamecenterid"]);
+        string gamecentername = jsonDataToString(jsd["gamecentername"]);
         if (!isOldDeviceOnServer && jsd.Keys.Contains("olddevice")) {
           string olddevice = jsonDataToString(jsd["olddevice"]);
           if (olddevice.Equals("1")) {
@@ -463,14 +461,14 @@ public class BindAccountInfo {
       } catch (System.Exception ex) {
         LoggerHelper.Except(ex);
         if (onError != null) {
-          onError(0);
+          onError(Err_Req_Error);
         }
       }
       return;
     }, (string error) => {
       LoggerHelper.Info("bind url " + url + " error:" + error, true);
       if (onError != null) {
-        onError(0);
+        onError(Err_Req_Error);
       }
       return;
     }, 10);
@@ -517,13 +515,13 @@ public class BindAccountInfo {
       } catch (System.Exception ex) {
         LoggerHelper.Except(ex);
         if (onError != null) {
-          onError(0);
+          onError(Err_Req_Error);
         }
       }
       return;
     }, (string error) => {
       if (onError != null) {
-        onError(0);
+        onError(Err_Req_Error);
       }
       return;
     }, 10);
@@ -559,13 +557,13 @@ public class BindAccountInfo {
       } catch (System.Exception ex) {
         LoggerHelper.Except(ex);
         if (onError != null) {
-          onError(0);
+          onError(Err_Req_Error);
         }
       }
       return;
     }, (string error) => {
       if (onError != null) {
-        onError(0);
+        onError(Err_Req_Error);
       }
       return;
     }, 10);

@@ -397,9 +397,8 @@ public class GameLauncher : MonoBehaviour
 				showExitGameInObbDownload();
 				return;
 			}
-			// Escape before the first seven states of LauncherState is ignored, so no exit dialog
-			// appears during early start-up.
-			if ((int)m_curState < 7)
+			// Escape before ESdkInit is ignored, so no exit dialog appears during early start-up.
+			if (m_curState < LauncherState.ESdkInit)
 			{
 				return;
 			}

@@ -1,4 +1,4 @@
-// Start-up order: the first seven (WaitInit up to EWaitReviewCheck) ignore the back key.
+// Start-up order: the states before ESdkInit ignore the back key.
 public enum LauncherState
 {
 	WaitInit,
