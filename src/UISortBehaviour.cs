@@ -49,43 +49,42 @@ public class UISortBehaviour : MonoBehaviour
 			RQAdd = rqAdd;
 		}
 		m_mats = new List<Material>();
-		m_renderers = initComponent(base.transform);
+		m_renderers = initComponent(transform);
 		// Maps each shared material to one copy, so renderers sharing a material still share a
 		// copy and each copy is made once.
-		Dictionary<Material, Material> dictionary = new Dictionary<Material, Material>();
-		List<Material> list = new List<Material>();
-		foreach (Renderer m_renderer in m_renderers)
+		Dictionary<Material, Material> copies = new Dictionary<Material, Material>();
+		List<Material> materials = new List<Material>();
+		foreach (Renderer renderer in m_renderers)
 		{
-			list.Clear();
-			Material[] sharedMaterials = m_renderer.sharedMaterials;
-			foreach (Material material in sharedMaterials)
+			materials.Clear();
+			foreach (Material material in renderer.sharedMaterials)
 			{
 				// An empty slot stays empty, and has no copy to sort.
 				if (material == null)
 				{
-					list.Add(null);
+					materials.Add(null);
 					continue;
 				}
-				if (!dictionary.TryGetValue(material, out var value))
+				if (!copies.TryGetValue(material, out var copy))
 				{
 					if (isRect)
 					{
-						value = new Material(Shader.Find("Fenvivex/Particles/AdditiveRect"));
-						value.mainTexture = material.mainTexture;
+						copy = new Material(Shader.Find("Fenvivex/Particles/AdditiveRect"));
+						copy.mainTexture = material.mainTexture;
 					}
 					else
 					{
 						// Copies keep the shared originals untouched when the render queue is
 						// changed later.
-						value = new Material(material.shader);
-						value.CopyPropertiesFromMaterial(material);
+						copy = new Material(material.shader);
+						copy.CopyPropertiesFromMaterial(material);
 					}
-					dictionary.Add(material, value);
+					copies.Add(material, copy);
 				}
-				list.Add(value);
+				materials.Add(copy);
 			}
-			m_renderer.sharedMaterials = list.ToArray();
-			m_mats.AddRange(list.FindAll(mat => mat != null));
+			renderer.sharedMaterials = materials.ToArray();
+			m_mats.AddRange(materials.FindAll(mat => mat != null));
 		}
 		isInit = true;
 		setCliping();
@@ -108,11 +107,11 @@ public class UISortBehaviour : MonoBehaviour
 	{
 		if (widgetBackOfMe.panel != null)
 		{
-			Vector3 vector = UICamera.mainCamera.WorldToViewportPoint(widgetBackOfMe.panel.worldCorners[0]);
-			Vector3 vector2 = UICamera.mainCamera.WorldToViewportPoint(widgetBackOfMe.panel.worldCorners[2]);
+			Vector3 bottomLeft = UICamera.mainCamera.WorldToViewportPoint(widgetBackOfMe.panel.worldCorners[0]);
+			Vector3 topRight = UICamera.mainCamera.WorldToViewportPoint(widgetBackOfMe.panel.worldCorners[2]);
 			// Rect is packed as (xMin, xMax, yMin, yMax) in viewport units from the bottom-left
 			// and top-right corners.
-			tmpMat.SetVector("_Rect", new Vector4(vector.x, vector2.x, vector.y, vector2.y));
+			tmpMat.SetVector("_Rect", new Vector4(bottomLeft.x, topRight.x, bottomLeft.y, topRight.y));
 		}
 	}
 
@@ -131,13 +130,13 @@ public class UISortBehaviour : MonoBehaviour
 		{
 			// Drawing at the widget's draw-call queue plus RQAdd, e.g. 3000 + 1 = 3001, keeps the
 			// effect just in front of that widget.
-			int num = widgetBackOfMe.drawCall.renderQueue + RQAdd;
+			int renderQueue = widgetBackOfMe.drawCall.renderQueue + RQAdd;
 			// Materials are touched only when the target queue changes.
-			if (m_lastRQ == num)
+			if (m_lastRQ == renderQueue)
 			{
 				return;
 			}
-			m_lastRQ = num;
+			m_lastRQ = renderQueue;
 			foreach (Material mat in m_mats)
 			{
 				mat.renderQueue = m_lastRQ;
@@ -151,9 +150,9 @@ public class UISortBehaviour : MonoBehaviour
 		// Without a draw call, queue 0 is written once to the copies and repeated frames skip the
 		// loop.
 		m_lastRQ = 0;
-		foreach (Material mat2 in m_mats)
+		foreach (Material mat in m_mats)
 		{
-			mat2.renderQueue = m_lastRQ;
+			mat.renderQueue = m_lastRQ;
 		}
 	}
 
@@ -168,10 +167,10 @@ public class UISortBehaviour : MonoBehaviour
 	{
 		// Every node in the hierarchy is moved onto the UI layer, including ones with no renderer.
 		transform.gameObject.layer = LayerMask.NameToLayer("UI");
-		Renderer component = transform.gameObject.GetComponent<Renderer>();
-		if (component != null)
+		Renderer renderer = transform.gameObject.GetComponent<Renderer>();
+		if (renderer != null)
 		{
-			list.Add(component);
+			list.Add(renderer);
 		}
 		for (int i = 0; i < transform.childCount; i++)
 		{
