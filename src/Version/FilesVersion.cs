@@ -175,8 +175,8 @@ namespace Version
         /// </summary>
         public static void mergeXml(XmlDocument xmlDocMain, XmlDocument xmlDocPatch, string savePath, bool usePatch = false)
         {
-            XmlDocument m_xmlDocAdd = new XmlDocument();
-            Dictionary<string, XmlNode> m_dictVersionNode = new Dictionary<string, XmlNode>();
+            XmlDocument mergedDoc = new XmlDocument();
+            Dictionary<string, XmlNode> versionNodes = new Dictionary<string, XmlNode>();
 
             XmlElement rootElementMain = xmlDocMain.SelectSingleNode("fs") as XmlElement;
             XmlElement rootElementPatch = xmlDocPatch.SelectSingleNode("fs") as XmlElement;
@@ -198,7 +198,7 @@ namespace Version
                     string key = element.GetAttribute("u");
                     if (!string.IsNullOrEmpty(key))
                     {
-                        m_dictVersionNode[key] = node;
+                        versionNodes[key] = node;
                     }
                 }
                 foreach (XmlNode node in rootElementPatch)
@@ -207,7 +207,7 @@ namespace Version
                     string key = element.GetAttribute("u");
                     if (!string.IsNullOrEmpty(key))
                     {
-                        m_dictVersionNode[key] = node;
+                        versionNodes[key] = node;
                     }
                 }
             }
@@ -219,7 +219,7 @@ namespace Version
                     string key = element.GetAttribute("u");
                     if (!string.IsNullOrEmpty(key))
                     {
-                        m_dictVersionNode[key] = node;
+                        versionNodes[key] = node;
                     }
                 }
                 foreach (XmlNode node in rootElementMain)
@@ -228,32 +228,32 @@ namespace Version
                     string key = element.GetAttribute("u");
                     if (!string.IsNullOrEmpty(key))
                     {
-                        m_dictVersionNode[key] = node;
+                        versionNodes[key] = node;
                     }
                 }
             }
 
-            XmlNode MergedRootElement = m_xmlDocAdd.CreateElement("fs");
-            (MergedRootElement as XmlElement).SetAttribute("v", rootElementPatch.GetAttribute("v"));
-            (MergedRootElement as XmlElement).SetAttribute("md5", rootElementPatch.GetAttribute("md5"));
-            m_xmlDocAdd.AppendChild(MergedRootElement);
+            XmlElement mergedRootElement = mergedDoc.CreateElement("fs");
+            mergedRootElement.SetAttribute("v", rootElementPatch.GetAttribute("v"));
+            mergedRootElement.SetAttribute("md5", rootElementPatch.GetAttribute("md5"));
+            mergedDoc.AppendChild(mergedRootElement);
 
             // Output order follows dictionary enumeration, not the order of either source file.
-            foreach (KeyValuePair<string, XmlNode> m_VersionChildren in m_dictVersionNode)
+            foreach (KeyValuePair<string, XmlNode> versionNode in versionNodes)
             {
-                var newmaplist = m_xmlDocAdd.CreateElement("d");
-                XmlElement version = (m_VersionChildren.Value as XmlElement);
-                newmaplist.SetAttribute("u", version.GetAttribute("u"));
-                newmaplist.SetAttribute("v", version.GetAttribute("v"));
-                newmaplist.SetAttribute("s", version.GetAttribute("s"));
+                var fileElement = mergedDoc.CreateElement("d");
+                XmlElement version = versionNode.Value as XmlElement;
+                fileElement.SetAttribute("u", version.GetAttribute("u"));
+                fileElement.SetAttribute("v", version.GetAttribute("v"));
+                fileElement.SetAttribute("s", version.GetAttribute("s"));
                 // Attributes missing on the source come out as empty strings, which parseElement
                 // then reads as size 0 for "z" and false for "p".
-                newmaplist.SetAttribute("z", version.GetAttribute("z"));
-                newmaplist.SetAttribute("p", version.GetAttribute("p"));
-                MergedRootElement.AppendChild(newmaplist);
+                fileElement.SetAttribute("z", version.GetAttribute("z"));
+                fileElement.SetAttribute("p", version.GetAttribute("p"));
+                mergedRootElement.AppendChild(fileElement);
             }
 
-            m_xmlDocAdd.Save(savePath);
+            mergedDoc.Save(savePath);
         }
     }
 #endregion
