@@ -52,7 +52,7 @@ namespace Version
 		public void run(Action<FileDownloadJob> loaded)
 		{
 
-			Action<WWW> func2 = (WWW loader) =>
+			Action<WWW> onLoaded = (WWW loader) =>
 							{
 				m_data = loader.bytes;
 				lastProcess = 1.0f;
@@ -63,7 +63,7 @@ namespace Version
 				}
 				WWWLoader.Instance.dispose(loader.url, false);
 			};
-			Action<string> func3 = (string error) =>
+			Action<string> onError = (string error) =>
 				{
 				// A failed download is tried again after the settings' retry wait, as the file list is.
 				int wait = int.Parse(ConfigFileParser.Instance.getValue(AppConfig.CONFIG_OF_SECTION_SETTING, AppConfig.CONFIG_OF_RETRY_DOWNLOAD_VERSION_FILE_SECOND));
@@ -76,12 +76,12 @@ namespace Version
 			// goes on.
 			FileUtils.delFile(savePath);
 
-			if (System.IO.File.Exists(savePath) == true)
+			if (System.IO.File.Exists(savePath))
 			{
 				BuglyAgent.ReportException("file cannot remove", m_filePath + "can't be remove!!!!!", string.Empty);
 			}
 
-			WWWLoader.Instance.load(url, func2, func3, WaitingTime);
+			WWWLoader.Instance.load(url, onLoaded, onError, WaitingTime);
 			m_state = LoadingState.LOADING;
 		}
 

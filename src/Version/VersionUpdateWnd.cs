@@ -121,7 +121,7 @@ namespace Version
                 // 版本检查更新
                 case VersionUpState.UPDATING:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             StartPlaySound();
                         }
@@ -137,7 +137,7 @@ namespace Version
                             float totalSize = VersionManager.Instance.totalSize;
                             // Capped at 1 so an overshooting byte count cannot overfill the bar.
                             // For example, 3 MB of 12 MB gives 0.25.
-                            float value = (float)Math.Min(curSize / totalSize, 1f);
+                            float value = Math.Min(curSize / totalSize, 1f);
                             setProcessBarValue(value);
 
                             if (VersionManager.Instance.isUnziping())
@@ -160,7 +160,7 @@ namespace Version
                     {
                         // Order matters here. Stop sound, set the bar and run the callback first,
                         // then destroy VersionManager and this component.
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             StopSoundAndDestory();
                             setProcessBarValue(1f);
@@ -181,7 +181,7 @@ namespace Version
 
                 case VersionUpState.DOWN_VER_FILE:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             // Each pre-download step moves both the launcher bar and
                             // oldPercentValue up by 0.01. This keeps the base that
@@ -195,7 +195,7 @@ namespace Version
                     break;
                 case VersionUpState.DOWN_VER_FILE_FINSIH:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             oldPercentValue += 0.01f;
                             GameLauncher.Instance.addLoadPercent(0.01f);
@@ -230,7 +230,7 @@ namespace Version
                     break;
                 case VersionUpState.ENTER_GAME_STONE_UPDATE_GAME:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             setLabelText("VERSION_MSG_ENTER_GAME_STORE_UPDATE_GAME");
                             showDownloadNewPacketDialog();
@@ -239,7 +239,7 @@ namespace Version
                     break;
                 case VersionUpState.NO_WIFI:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             showNotWifiDownloadDialog();
                         }
@@ -247,7 +247,7 @@ namespace Version
                     break;
                 case VersionUpState.GAME_SERVER_UPDATING:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             // Mark the time of entry. Later frames in this state restart the whole
                             // version check after 60 seconds of real time.
@@ -269,7 +269,7 @@ namespace Version
                 //开始下载xml
                 case VersionUpState.DOWN_FILES_XML:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             oldPercentValue += 0.01f;
                             GameLauncher.Instance.addLoadPercent(0.01f);
@@ -280,7 +280,7 @@ namespace Version
                 //下载xml完成
                 case VersionUpState.DOWN_FILES_XML_FINISH:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             oldPercentValue += 0.01f;
                             GameLauncher.Instance.addLoadPercent(0.01f);
@@ -292,7 +292,7 @@ namespace Version
                 //下载出错
                 case VersionUpState.DOWN_FILES_XML_RETRY:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             setLabelText("VERSION_MSG_VERSION_LOADING_RETRY");
                         }
@@ -301,7 +301,7 @@ namespace Version
                 //保存文件失败
                 case VersionUpState.FAILED_ON_SAVE:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             setLabelText("VERSION_MSG_VERSION_FILE_NO_SAVE");
                         }
@@ -310,7 +310,7 @@ namespace Version
                 //解压文件失败
                 case VersionUpState.FAILED_ON_UNZIP:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             setLabelText("VERSION_MSG_VERSION_FILE_NO_UNZIP");
                         }
@@ -319,7 +319,7 @@ namespace Version
                 //释放资源
                 case VersionUpState.RELEASE_RES:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             StartPlaySound();
                             setLabelText("VERSION_MSG_UNZIP_BUNDLE_TIPS");
@@ -329,7 +329,7 @@ namespace Version
                 //重启应用+删除旧版本
                 case VersionUpState.RESTART_DEL_OLD_FILE:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             string message = m_cfgFileParser.getValue("MESSAGE", "CONFIG_OF_EXIT_GAME_DELETE_OLD_VERSION_DIALOG_MESSAGE");
                             showRestartAppDialog(message);
@@ -339,7 +339,7 @@ namespace Version
                 //重启应用完成
                 case VersionUpState.RESTART_VERSIONUP_COMPLETE:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             string message = m_cfgFileParser.getValue("MESSAGE", "CONFIG_OF_EXIT_GAME_RESTART_GAME_DIALOG_MESSAGE");
                             showRestartAppDialog(message);
@@ -360,7 +360,7 @@ namespace Version
                     break;
                 case VersionUpState.DOWN_BUNDLE_FINISH:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             // On the first frame, prepare the bundle files. On every later frame
                             // in this state, unZipBundleFile is called.
@@ -376,7 +376,7 @@ namespace Version
                     break;
                 case VersionUpState.UNZIP_BUNDLE_FINISH:
                     {
-                        if (updateNow == true)
+                        if (updateNow)
                         {
                             // When unzipping ends, put the launcher bar back to the base value.
                             GameLauncher.Instance.setLoadPercent(oldPercentValue);
