@@ -148,9 +148,8 @@ public class BundleDownloader
 
     private static void startDownloadUseSocket()
     {
-        string savepat = savepath + filename;
         socketDownload = new SocketDownload();
-        if (socketDownload.init(url, savepat))
+        if (socketDownload.init(url, savepath + filename))
         {
             m_useSocket = true;
             setProcess(getString("VERSION_MSG_DOWNLOADING"));
@@ -191,7 +190,7 @@ public class BundleDownloader
             if (www != null)
             {
                 float progress = www.progress;
-                setProcess(getString("VERSION_MSG_DOWNLOADING"), (int)(progress * downloadSize), (int)(downloadSize));
+                setProcess(getString("VERSION_MSG_DOWNLOADING"), (int)(progress * downloadSize), (int)downloadSize);
             }
         }
         else if(m_useSocket)
@@ -203,7 +202,7 @@ public class BundleDownloader
                 setProcess(getString("VERSION_MSG_DOWNLOAD_FAILD"));
                 return;
             }
-            setProcess(getString("VERSION_MSG_DOWNLOADING"), (int)(result * downloadSize), (int)(downloadSize));
+            setProcess(getString("VERSION_MSG_DOWNLOADING"), (int)(result * downloadSize), (int)downloadSize);
             if (socketDownload.isFinish())
             {
                 curState = BundleDownLoadState.EComplete;
@@ -282,7 +281,7 @@ public class BundleDownloader
         {
             GameLauncher.Instance.setLoadText(tips + ":" + sizetips);
         }
-        GameLauncher.Instance.setLoadPercent(lastProcess + (float)curSize / (float)(totalSize) * (0.8f - lastProcess));
+        GameLauncher.Instance.setLoadPercent(lastProcess + (float)curSize / totalSize * (0.8f - lastProcess));
     }
 
     private static void procSuccess()
@@ -356,8 +355,8 @@ public class BundleDownloader
                 {
                     myRequest.AddRange((int)downloadLength);
                 }
-                HttpWebResponse r2 = (HttpWebResponse)myRequest.GetResponse();
-                remainLength = r2.ContentLength;
+                HttpWebResponse response = (HttpWebResponse)myRequest.GetResponse();
+                remainLength = response.ContentLength;
                 networkStream = myRequest.GetResponse().GetResponseStream();
                 buffer = new byte[buffsize];
                 return true;

@@ -338,7 +338,7 @@ public class GameLauncher : MonoBehaviour
 		// This channel hands exit to the native activity instead of the in-game dialog.
 		if (PlatformManager.Instance.curPlatform.channelType == PlatformChannelType.Android_Alvenix)
 		{
-			AndroidBridge.activityObj.Call("exitGame", new object[0]);
+			AndroidBridge.activityObj.Call("exitGame");
 			return;
 		}
 

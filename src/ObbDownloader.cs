@@ -153,7 +153,7 @@ public class ObbDownloader
         float totalM = totalSize/1024f;
         string sizetips = string.Format("{0:f2}M/{1:f2}M", curM , totalM );
         GameLauncher.Instance.setLoadText(tips + ":" + sizetips);
-        GameLauncher.Instance.setLoadPercent(lastProcess + (float)curSize / (float)(totalSize) * (1 - lastProcess));
+        GameLauncher.Instance.setLoadPercent(lastProcess + (float)curSize / totalSize * (1 - lastProcess));
     }
 
     private static void procSuccess()
@@ -194,7 +194,7 @@ public class ObbDownloader
         using (AndroidJavaObject obbDir = Environment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
         {
             string ExpansionFilePath = obbDir.Call<string>("getPath");
-            return string.Format("{0}/{1}/{2}", new object[] { ExpansionFilePath, "Android/obb", obb_package });
+            return string.Format("{0}/{1}/{2}", ExpansionFilePath, "Android/obb", obb_package);
         }
     }
 
@@ -202,7 +202,7 @@ public class ObbDownloader
     {
         populateOBBData();
         if (expansionFilePath == null) return null;
-        string mainOBBPath = String.Format("{0}/main.{1}.{2}.obb", new object[] { expansionFilePath, obb_version, obb_package });
+        string mainOBBPath = String.Format("{0}/main.{1}.{2}.obb", expansionFilePath, obb_version, obb_package);
         if (!File.Exists(mainOBBPath)) mainOBBPath = null;
         return mainOBBPath;
     }

@@ -23,7 +23,7 @@ public class PlatformAndroidAPUS : PlatformBase {
 
     public override void init(Action ActComplete)
 	{
-        AndroidBridge.activityObj.Call("init", new object[] { "NativeAndUnityBridge"});
+        AndroidBridge.activityObj.Call("init", AndroidBridge.str_ObjName);
 		if(ActComplete!=null)
 		{
 			ActComplete();
