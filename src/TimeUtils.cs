@@ -69,8 +69,7 @@ public class TimeUtils
         //将long类型转为C#识别的时间类型；
         TimeSpan toNow = new TimeSpan(lTime);
         //相加得到标准时间；
-        DateTime b = dtStart.Add(toNow);
-        return b;
+        return dtStart.Add(toNow);
     }
 
     /// <summary>
@@ -79,14 +78,12 @@ public class TimeUtils
     /// </summary>
     public static string formatTime(int timeSec)
     {
-        string time = "00:00:00";
         int hour = timeSec / 3600;
         // 3725 seconds gives 1 hour, 2 minutes, 5 seconds, shown as 01:02:05; hours may exceed two
         // digits.
         int minu = (timeSec % 3600) / 60;
         int se = (timeSec % 60);
-        time = string.Format("{0:00}:{1:00}:{2:00}", hour, minu, se);
-        return time;
+        return string.Format("{0:00}:{1:00}:{2:00}", hour, minu, se);
     }
 
     /// <summary>
@@ -94,12 +91,10 @@ public class TimeUtils
     /// </summary>
     public static string formatShotTime(int timeSec)
     {
-        string time = "00:00";
         // Minutes are not capped at 59, so 3725 seconds shows 62:05.
         int minu = timeSec / 60;
         int se = timeSec % 60;
-        time = string.Format("{0:00}:{1:00}", minu, se);
-        return time;
+        return string.Format("{0:00}:{1:00}", minu, se);
     }
 
     /// <summary>
@@ -107,10 +102,8 @@ public class TimeUtils
     /// </summary>
     public static int getUnixTimeInt(DateTime time)
     {
-        int ret = 0;
         // Unix seconds, as GetTime gives; a time not marked UTC is taken as local.
-        ret = (int)((time.ToUniversalTime() - timeStamp).TotalSeconds);
-        return ret;
+        return (int)(time.ToUniversalTime() - timeStamp).TotalSeconds;
     }
 
 
