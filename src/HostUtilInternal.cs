@@ -11,7 +11,7 @@ public sealed class HostUtilInternal
     /// </summary>
     static Dictionary<string, List<string>> hostDict = new Dictionary<string, List<string>>();
     /// <summary>
-    /// 读取host，用来生成vhostDict
+    /// 读取host，用来生成hostDict
     /// </summary>
     public static void parserHost()
     {
@@ -22,12 +22,12 @@ public sealed class HostUtilInternal
             hostDict.Clear();
             foreach (string hostline in hostarry)
             {
-                string[] hostarry2 = hostline.Split(',');
-                string key = hostarry2[0];
+                string[] hosts = hostline.Split(',');
+                string key = hosts[0];
                 List<string> hostlist = new List<string>();
-                for (int i = 0; i < hostarry2.Length; i++)
+                for (int i = 0; i < hosts.Length; i++)
                 {
-                    hostlist.Add(hostarry2[i]);
+                    hostlist.Add(hosts[i]);
                 }
                 // Add throws on a repeated first field, leaving the dictionary partly filled.
                 hostDict.Add(key, hostlist);
@@ -39,10 +39,10 @@ public sealed class HostUtilInternal
     /// </summary>
     public static string fetchUrl(string oriUrl, string curUrl)
     {
-        Uri u = new Uri(oriUrl);
+        Uri oriUri = new Uri(oriUrl);
         Uri curUri = new Uri(curUrl);
 
-        string ohost = u.Host;
+        string ohost = oriUri.Host;
         string oldhost = curUri.Host;
         string url = oriUrl;
 

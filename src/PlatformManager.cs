@@ -86,6 +86,4 @@ public class PlatformManager
     {
         return curPlatform.Account;
     }
-
-    private static Dictionary<string, int> lp;
 }
