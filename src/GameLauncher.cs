@@ -97,8 +97,8 @@ public class GameLauncher : MonoBehaviour
 		}
 		BuglyAgent.InitWithAppId(appId);
 		BuglyAgent.EnableExceptionHandler();
-		BuglyAgent.RegisterLogCallback(new BuglyAgent.LogCallbackDelegate(LoggerHelper.ProcessExceptionReport));
-		LoggerHelper.registReport(new LoggerHelper.ReportExceptionDelegate(BuglyAgent.ReportException));
+		BuglyAgent.RegisterLogCallback(LoggerHelper.ProcessExceptionReport);
+		LoggerHelper.registReport(BuglyAgent.ReportException);
 	}
 
 	private void initGamePerformance()
@@ -142,7 +142,7 @@ public class GameLauncher : MonoBehaviour
 		float scale = height / Screen.height;
 
 		m_defaultLoad = GameObject.Find("DefalutLoad");
-		UIEventListener.Get(m_defaultLoad).onClick = new UIEventListener.VoidDelegate(onClickBgForDebug);
+		UIEventListener.Get(m_defaultLoad).onClick = onClickBgForDebug;
 		// Lookups by hierarchy path throw on a missing child, except CNTips, which is optional and
 		// checked for null.
 		UITexture logo = m_defaultLoad.transform.FindChild("logotexture").GetComponent<UITexture>();
@@ -233,8 +233,8 @@ public class GameLauncher : MonoBehaviour
 		m_okButton.transform.localPosition = m_okBtnPos;
 		m_okFunc = okFunc;
 		m_cancelFunc = cancelFunc;
-		UIEventListener.Get(m_okButton.gameObject).onClick = new UIEventListener.VoidDelegate(onClickOk);
-		UIEventListener.Get(m_cancelButton.gameObject).onClick = new UIEventListener.VoidDelegate(onClickCancel);
+		UIEventListener.Get(m_okButton.gameObject).onClick = onClickOk;
+		UIEventListener.Get(m_cancelButton.gameObject).onClick = onClickCancel;
 		m_alert.SetActive(true);
 	}
 
@@ -251,8 +251,8 @@ public class GameLauncher : MonoBehaviour
 		m_okButton.transform.localPosition = new Vector3(0f, m_okButton.transform.localPosition.y, 0f);
 		m_okFunc = okFunc;
 		m_cancelFunc = cancelFunc;
-		UIEventListener.Get(m_okButton.gameObject).onClick = new UIEventListener.VoidDelegate(onClickOk);
-		UIEventListener.Get(m_cancelButton.gameObject).onClick = new UIEventListener.VoidDelegate(onClickCancel);
+		UIEventListener.Get(m_okButton.gameObject).onClick = onClickOk;
+		UIEventListener.Get(m_cancelButton.gameObject).onClick = onClickCancel;
 		m_alert.SetActive(true);
 	}
 
@@ -543,7 +543,7 @@ public class GameLauncher : MonoBehaviour
 		// during that call.
 		m_curState = LauncherState.EWaitSdk;
 		PlatformManager.Instance.initPlatform();
-		PlatformManager.Instance.initSdk(new Action(SdkInitComplete));
+		PlatformManager.Instance.initSdk(SdkInitComplete);
 		FacebookHelper.instance.initFB(null);
 		initBugly();
 
@@ -635,7 +635,7 @@ public class GameLauncher : MonoBehaviour
 	private void CheckVersion()
 	{
 		Version.VersionUpdateWnd updateWnd = gameObject.AddComponent<Version.VersionUpdateWnd>();
-		updateWnd.onUpdateComplete = new Action(CheckVersionComplete);
+		updateWnd.onUpdateComplete = CheckVersionComplete;
 		// VersionUpdateWnd calls CheckVersionComplete when it finishes; until then the state stays
 		// EVersionUpdate.
 		m_curState = LauncherState.EVersionUpdate;
