@@ -355,7 +355,7 @@ internal class SectionInfo
         return string.Empty;
 	}
 
-	// 取道所有的valuelue
+	// 取得所有的value
 	public string[] getAll()
 	{
 		return m_infoDict.Values.ToArray();

@@ -30,7 +30,7 @@ public class ScriptLoad : MonoBehaviour
 		{
 			isLoad = true;
 			Type type = GameLauncher.Instance.Assembly.GetType(Script);
-			base.gameObject.AddComponent(type);
+			gameObject.AddComponent(type);
 			// The loader removes itself once the real script is attached.
 			UnityEngine.Object.Destroy(this);
 		}
